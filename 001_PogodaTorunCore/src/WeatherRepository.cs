@@ -1,0 +1,118 @@
+using System;
+using System.Net.Http;
+using System.Security.Cryptography.X509Certificates;
+using System.Threading.Tasks;
+
+namespace PogodaTorun.Core
+{
+    public class WeatherRepository : IWeatherRepository
+    {
+        private StringHelper stringHelper;
+
+        /// <summary>
+        /// One StringHelper is created per repository and reused by all parsers.
+        /// </summary>
+        public WeatherRepository()
+        {
+            stringHelper = new StringHelper();
+        }
+
+        public async Task<CurrentConditionsModel> GetCurrentConditionsAsync()
+        {
+            // The current UTC time in the query string makes each URL unique so cached replies are
+            // not reused. Any failure returns null.
+            var currCondUri = new Uri("https://weatherdata.example/~station/vaisala/wynik.php?v=" + DateTime.UtcNow.ToString(), UriKind.Absolute);
+            try
+            {
+                var httpClient = new HttpClient();
+                var currCondHtml = await httpClient.GetStringAsync(currCondUri);
+                return stringHelper.ParseCurrentConditions( currCondHtml );
+            }
+            catch(Exception e)
+            {
+                return null;
+            }
+        }
+
+        public async Task<DayGraphObservationsModel> GetDayGraphData()
+        {
+            var currCondUri = new Uri("https://weatherdata.example/~station/vaisala/graphsPogodaTorun-result.php?v=" + DateTime.UtcNow.ToString(), UriKind.Absolute);
+            try
+            {
+                var httpClient = new HttpClient();
+                var xmlData = await httpClient.GetStringAsync(currCondUri);
+                // Graph parsing is awaited, unlike the other parsers.
+                return await stringHelper.ParseGraphsData( xmlData );
+            }
+            catch(Exception e)
+            {
+                return null;
+            }
+        }
+
+        public async Task<ForecastModel> GetForecast()
+        {
+            var currCondUri = new Uri("https://weatherdata.example/~station/vaisala/wynik-prognoza-new.php?v=" + DateTime.UtcNow.ToString(), UriKind.Absolute);
+            try
+            {
+                var httpClient = new HttpClient();
+                var currCondHtml = await httpClient.GetStringAsync(currCondUri);
+                return stringHelper.ParseForcastData( currCondHtml );
+            }
+            catch(Exception e)
+            {
+                return null;
+            }
+        }
+
+        public async Task<string> GetComment()
+        {
+            var currCondUri = new Uri("https://weatherdata.example/~station/vaisala/wynik-komentarz.php?v=" + DateTime.UtcNow.ToString(), UriKind.Absolute);
+            try
+            {
+                var httpClient = new HttpClient();
+                var comment = await httpClient.GetStringAsync(currCondUri);
+                // Order matters: newline expansion adds five spaces, the next pass shortens runs
+                // of ten spaces, and the last two remove the indent added before those headings.
+                return comment.Replace( "\n", "\n\n     " ).Replace( "          ", "    " ).Replace( "     Aktualizacja", "Aktualizacja" ).Replace( "     Orientacyjna", "Orientacyjna" );
+            }
+            catch(Exception e)
+            {
+                return null;
+            }
+        }
+
+        public async Task<string> GetInfoBarText( bool isFacultyInfo = false )
+        {
+            var uri = new Uri((isFacultyInfo ? "https://weatherdata.example/~station/vaisala/wynik-pasek-wydzial.php?v=" : "https://weatherdata.example/~station/vaisala/wynik-ostrzezenie.php?v=") + DateTime.UtcNow.ToString(), UriKind.Absolute);
+            try
+            {
+                var httpClient = new HttpClient();
+                var text = await httpClient.GetStringAsync(uri);
+                // The prefix visually separates the banner text; on failure null is returned
+                // instead of the prefix.
+                return "   *** " + text;
+            }
+            catch(Exception e)
+            {
+                return null;
+            }
+        }
+
+        public async Task<string> GetCommentMp3Url()
+        {
+            var uri = new Uri("https://weatherdata.example/~station/vaisala/wynik-adresmp3.php?v=" + DateTime.UtcNow.ToString(), UriKind.Absolute);
+            try
+            {
+                var httpClient = new HttpClient();
+                var comment = await httpClient.GetStringAsync(uri);
+                // The reply is a path; newlines are stripped before it is joined to the host.
+                return "https://weatherportal.example" + comment.Replace("\n", string.Empty);
+            }
+            catch(Exception e)
+            {
+                return null;
+            }
+        }
+    }
+}
