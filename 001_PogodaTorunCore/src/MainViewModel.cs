@@ -11,7 +11,6 @@ using Xamarin.Essentials;
 using System.Threading;
 using System.Windows.Input;
 using MvvmCross;
-using MvvmCross.Logging;
 using MvvmCross.Navigation;
 
 namespace PogodaTorun.Core

@@ -16,7 +16,7 @@ namespace PogodaTorun.Core
             try
             {
                 var httpClient = new HttpClient();
-                httpClient.BaseAddress = new Uri( "https://weatherdata.example");
+                httpClient.BaseAddress = new Uri( WeatherRepository.Host("https://weatherdata.example"));
                 var request = new HttpRequestMessage()
                 {
                     RequestUri = new Uri("/~station/vaisala/notification-2/register.php", UriKind.Relative),

@@ -17,11 +17,20 @@ namespace PogodaTorun.Core
             stringHelper = new StringHelper();
         }
 
+        /// <summary>
+        /// The POGODA_STATION_URL environment variable, when set, takes the place of the given host.
+        /// </summary>
+        internal static string Host(string host)
+        {
+            var url = Environment.GetEnvironmentVariable("POGODA_STATION_URL");
+            return string.IsNullOrEmpty(url) ? host : url.TrimEnd('/');
+        }
+
         public async Task<CurrentConditionsModel> GetCurrentConditionsAsync()
         {
             // The current UTC time in the query string makes each URL unique so cached replies are
             // not reused. Any failure returns null.
-            var currCondUri = new Uri("https://weatherdata.example/~station/vaisala/wynik.php?v=" + DateTime.UtcNow.ToString(), UriKind.Absolute);
+            var currCondUri = new Uri(Host("https://weatherdata.example") + "/~station/vaisala/wynik.php?v=" + DateTime.UtcNow.ToString(), UriKind.Absolute);
             try
             {
                 var httpClient = new HttpClient();
@@ -36,7 +45,7 @@ namespace PogodaTorun.Core
 
         public async Task<DayGraphObservationsModel> GetDayGraphData()
         {
-            var currCondUri = new Uri("https://weatherdata.example/~station/vaisala/graphsPogodaTorun-result.php?v=" + DateTime.UtcNow.ToString(), UriKind.Absolute);
+            var currCondUri = new Uri(Host("https://weatherdata.example") + "/~station/vaisala/graphsPogodaTorun-result.php?v=" + DateTime.UtcNow.ToString(), UriKind.Absolute);
             try
             {
                 var httpClient = new HttpClient();
@@ -52,7 +61,7 @@ namespace PogodaTorun.Core
 
         public async Task<ForecastModel> GetForecast()
         {
-            var currCondUri = new Uri("https://weatherdata.example/~station/vaisala/wynik-prognoza-new.php?v=" + DateTime.UtcNow.ToString(), UriKind.Absolute);
+            var currCondUri = new Uri(Host("https://weatherdata.example") + "/~station/vaisala/wynik-prognoza-new.php?v=" + DateTime.UtcNow.ToString(), UriKind.Absolute);
             try
             {
                 var httpClient = new HttpClient();
@@ -67,7 +76,7 @@ namespace PogodaTorun.Core
 
         public async Task<string> GetComment()
         {
-            var currCondUri = new Uri("https://weatherdata.example/~station/vaisala/wynik-komentarz.php?v=" + DateTime.UtcNow.ToString(), UriKind.Absolute);
+            var currCondUri = new Uri(Host("https://weatherdata.example") + "/~station/vaisala/wynik-komentarz.php?v=" + DateTime.UtcNow.ToString(), UriKind.Absolute);
             try
             {
                 var httpClient = new HttpClient();
@@ -84,7 +93,7 @@ namespace PogodaTorun.Core
 
         public async Task<string> GetInfoBarText( bool isFacultyInfo = false )
         {
-            var uri = new Uri((isFacultyInfo ? "https://weatherdata.example/~station/vaisala/wynik-pasek-wydzial.php?v=" : "https://weatherdata.example/~station/vaisala/wynik-ostrzezenie.php?v=") + DateTime.UtcNow.ToString(), UriKind.Absolute);
+            var uri = new Uri((isFacultyInfo ? Host("https://weatherdata.example") + "/~station/vaisala/wynik-pasek-wydzial.php?v=" : Host("https://weatherdata.example") + "/~station/vaisala/wynik-ostrzezenie.php?v=") + DateTime.UtcNow.ToString(), UriKind.Absolute);
             try
             {
                 var httpClient = new HttpClient();
@@ -101,13 +110,13 @@ namespace PogodaTorun.Core
 
         public async Task<string> GetCommentMp3Url()
         {
-            var uri = new Uri("https://weatherdata.example/~station/vaisala/wynik-adresmp3.php?v=" + DateTime.UtcNow.ToString(), UriKind.Absolute);
+            var uri = new Uri(Host("https://weatherdata.example") + "/~station/vaisala/wynik-adresmp3.php?v=" + DateTime.UtcNow.ToString(), UriKind.Absolute);
             try
             {
                 var httpClient = new HttpClient();
                 var comment = await httpClient.GetStringAsync(uri);
                 // The reply is a path; newlines are stripped before it is joined to the host.
-                return "https://weatherportal.example" + comment.Replace("\n", string.Empty);
+                return Host("https://weatherportal.example") + comment.Replace("\n", string.Empty);
             }
             catch(Exception e)
             {

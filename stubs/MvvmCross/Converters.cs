@@ -1,0 +1,50 @@
+// Replacement for MvvmCross's value converters (MvvmCross.Converters) and commands (MvvmCross.Commands).
+using System;
+using System.Globalization;
+using System.Windows.Input;
+
+namespace MvvmCross.Converters
+{
+    public interface IMvxValueConverter
+    {
+        object Convert(object value, Type targetType, object parameter, CultureInfo culture);
+    }
+
+    public abstract class MvxValueConverter<TFrom, TTo> : IMvxValueConverter
+    {
+        /// <summary>
+        /// Returned for a value of another type (a null among them): the binding leaves its target alone.
+        /// </summary>
+        public static readonly object UnsetValue = new object();
+
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return value is TFrom from ? Convert(from, targetType, parameter, culture) : UnsetValue;
+        }
+
+        protected abstract TTo Convert(TFrom value, Type targetType, object parameter, CultureInfo culture);
+    }
+}
+
+namespace MvvmCross.Commands
+{
+    public interface IMvxCommand : ICommand
+    {
+    }
+
+    public class MvxCommand : IMvxCommand
+    {
+        private readonly Action _execute;
+
+        public MvxCommand(Action execute)
+        {
+            _execute = execute;
+        }
+
+        public event EventHandler CanExecuteChanged;
+
+        public bool CanExecute(object parameter) => true;
+
+        public void Execute(object parameter) => _execute();
+    }
+}
