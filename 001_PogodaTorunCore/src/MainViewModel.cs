@@ -559,7 +559,7 @@ namespace PogodaTorun.Core
             if (tab != PageTab.None)
             {
                 Mvx.IoCProvider.Resolve<ISettings>().DeleteValue(Constants.PageToOpen);
-                SelectedTab = tab;
+                ChangeTab((int)tab);
             }
 
             // Without a stored tab this reopens the current one, which does not navigate because

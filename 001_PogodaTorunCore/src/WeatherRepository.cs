@@ -29,7 +29,7 @@ namespace PogodaTorun.Core
         public async Task<CurrentConditionsModel> GetCurrentConditionsAsync()
         {
             // The current UTC time in the query string makes each URL unique so cached replies are
-            // not reused. Any failure returns null.
+            // not reused. Any failure is thrown to the caller.
             var currCondUri = new Uri(Host("https://weatherdata.example") + "/~station/vaisala/wynik.php?v=" + DateTime.UtcNow.ToString(), UriKind.Absolute);
             try
             {
@@ -39,7 +39,7 @@ namespace PogodaTorun.Core
             }
             catch(Exception e)
             {
-                return null;
+                throw;
             }
         }
 
@@ -55,7 +55,7 @@ namespace PogodaTorun.Core
             }
             catch(Exception e)
             {
-                return null;
+                throw;
             }
         }
 
@@ -70,7 +70,7 @@ namespace PogodaTorun.Core
             }
             catch(Exception e)
             {
-                return null;
+                throw;
             }
         }
 
@@ -87,7 +87,7 @@ namespace PogodaTorun.Core
             }
             catch(Exception e)
             {
-                return null;
+                throw;
             }
         }
 
@@ -98,13 +98,12 @@ namespace PogodaTorun.Core
             {
                 var httpClient = new HttpClient();
                 var text = await httpClient.GetStringAsync(uri);
-                // The prefix visually separates the banner text; on failure null is returned
-                // instead of the prefix.
+                // The prefix visually separates the banner text.
                 return "   *** " + text;
             }
             catch(Exception e)
             {
-                return null;
+                throw;
             }
         }
 
@@ -120,7 +119,7 @@ namespace PogodaTorun.Core
             }
             catch(Exception e)
             {
-                return null;
+                throw;
             }
         }
     }

@@ -2,6 +2,15 @@
 using System;
 using System.Globalization;
 using System.Windows.Input;
+using MvvmCross.Binding;
+
+namespace MvvmCross.Binding
+{
+    public static class MvxBindingConstant
+    {
+        public static readonly object UnsetValue = new object();
+    }
+}
 
 namespace MvvmCross.Converters
 {
@@ -13,13 +22,11 @@ namespace MvvmCross.Converters
     public abstract class MvxValueConverter<TFrom, TTo> : IMvxValueConverter
     {
         /// <summary>
-        /// Returned for a value of another type (a null among them): the binding leaves its target alone.
+        /// A value of another type (a null among them) gives UnsetValue: the binding leaves its target alone.
         /// </summary>
-        public static readonly object UnsetValue = new object();
-
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return value is TFrom from ? Convert(from, targetType, parameter, culture) : UnsetValue;
+            return value is TFrom from ? Convert(from, targetType, parameter, culture) : MvxBindingConstant.UnsetValue;
         }
 
         protected abstract TTo Convert(TFrom value, Type targetType, object parameter, CultureInfo culture);
