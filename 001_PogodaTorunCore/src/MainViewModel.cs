@@ -418,10 +418,11 @@ namespace PogodaTorun.Core
         {
             base.ViewAppearing();
 
-            // When SelectedTab is already set, ChangeTab skips navigation because the index is
-            // unchanged.
-            if (SelectedTab != null) ChangeTab((int)SelectedTab);
-            else ChangeTab(0);
+            // A tab already selected (by Prepare) is not shown yet, so the selection is cleared
+            // for ChangeTab to navigate to it.
+            var tab = SelectedTab ?? PageTab.CurrentConditions;
+            selectedTab = null;
+            ChangeTab((int)tab);
 
             // Loading runs off this call, so the view appears before the network requests finish.
             this.RunInAsync(LoadData);

@@ -12,7 +12,7 @@ namespace PogodaTorun.Droid
     /// Shown inside MainViewModel's content frame, not added to the back stack. The register name
     /// fixes the Java class name used by layouts.
     /// </summary>
-    [MvxFragmentPresentation(typeof(MainViewModel), Resource.Id.content_frame, false)]
+    [MvxFragmentPresentation(typeof(MainViewModel), Resource.Id.mainContent, false)]
     [Register("pogodatorun.droid.CommentFragment")]
     public class CommentFragment : BaseFragment<CommentViewModel>
     {

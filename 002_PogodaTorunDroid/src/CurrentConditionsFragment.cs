@@ -5,7 +5,6 @@ using MvvmCross.Platforms.Android.Binding.BindingContext;
 using MvvmCross.Droid.Support.V4;
 using MvvmCross.Platforms.Android.Presenters.Attributes;
 using PogodaTorun.Core;
-using PogodaTorun.Core.Services;
 
 namespace PogodaTorun.Droid
 {

@@ -68,7 +68,7 @@ namespace PogodaTorun.Droid
             }
         }
 
-        public GraphView(Context context, IAttributeSet attributeSet) : base(context)
+        public GraphView(Context context, IAttributeSet attributeSet) : base(context, attributeSet)
         {
             InitializeGraph();
             Time = DateTime.Now;

@@ -31,10 +31,10 @@ namespace PogodaTorun.Droid
     public class MainActivity : BaseActivity<MainViewModel>
     {
         /// <summary>
-        /// Tab to switch to on the next resume; Forecasts means "nothing pending", so any other
-        /// value triggers one switch to Warnings.
+        /// Tab to switch to on the next resume; None means "nothing pending", so any other
+        /// value triggers one switch to Forecast.
         /// </summary>
-        private PageTab tabToOpen = PageTab.Forecasts;
+        private PageTab tabToOpen = PageTab.None;
 
         private IMvxWebBrowserTask browser;
 
@@ -113,7 +113,7 @@ namespace PogodaTorun.Droid
 
                 if (pagetoopen is not null)
                 {
-                    tabToOpen = PageTab.Warnings;
+                    tabToOpen = PageTab.Forecast;
                     Analytics.TrackEvent("Push_CaughtOutsideAppWhenAppNotInBcknd");
                 }
             }
@@ -152,10 +152,10 @@ namespace PogodaTorun.Droid
 
             // Consumes the pending tab once and resets it, so later resumes stay on the tab the
             // user chose.
-            if (tabToOpen != PageTab.Forecasts)
+            if (tabToOpen != PageTab.None)
             {
-                ViewModel.ChangeTab((int)PageTab.Warnings);
-                tabToOpen = PageTab.Forecasts;
+                ViewModel.ChangeTab((int)PageTab.Forecast);
+                tabToOpen = PageTab.None;
             }
 
             // Gives focus to the warning tooltip on every resume; this throws if the layout lacks
@@ -166,7 +166,7 @@ namespace PogodaTorun.Droid
         }
 
         /// <summary>
-        /// Activity already running: the push extra switches to Warnings at once rather than
+        /// Activity already running: the push extra switches to Forecast at once rather than
         /// waiting for OnResume.
         /// </summary>
         protected override void OnNewIntent(Intent intent)
@@ -179,9 +179,9 @@ namespace PogodaTorun.Droid
 
                 if (pagetoopen is not null)
                 {
-                    tabToOpen = PageTab.Warnings;
-                    ViewModel.ChangeTab((int)PageTab.Warnings);
-                    tabToOpen = PageTab.Forecasts;
+                    tabToOpen = PageTab.Forecast;
+                    ViewModel.ChangeTab((int)PageTab.Forecast);
+                    tabToOpen = PageTab.None;
                     Analytics.TrackEvent("Push_CaughtOutsideAppWhenAppInBcknd");
                 }
             }

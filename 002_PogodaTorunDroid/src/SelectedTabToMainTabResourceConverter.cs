@@ -16,23 +16,23 @@ namespace PogodaTorun.Droid
             // Throws if the binding passes a missing or non-numeric parameter.
             int tab = int.Parse((string)parameter);
             int pageTab = (int)value;
-            // Tabs not listed below, such as Forecasts, yield 0, which SrcResBinding skips, so the
+            // Tabs not listed below, such as None, yield 0, which SrcResBinding skips, so the
             // image stays unchanged.
             int resource = 0;
             if (tab == pageTab)
             {
                 switch (tab)
                 {
-                    case (int)PageTab.Warnings:
+                    case (int)PageTab.Forecast:
                         resource = Resource.Drawable.piktogram_warning_blue;
                         break;
-                    case (int)PageTab.Summary:
+                    case (int)PageTab.CurrentConditions:
                         resource = Resource.Drawable.piktogram_summary_blue;
                         break;
-                    case (int)PageTab.Table:
+                    case (int)PageTab.DayGraphs:
                         resource = Resource.Drawable.piktogram_table_blue;
                         break;
-                    case (int)PageTab.Station:
+                    case (int)PageTab.Comment:
                         resource = Resource.Drawable.piktogram_stations_blue;
                         break;
                 }
@@ -41,16 +41,16 @@ namespace PogodaTorun.Droid
             {
                 switch (tab)
                 {
-                    case (int)PageTab.Warnings:
+                    case (int)PageTab.Forecast:
                         resource = Resource.Drawable.piktogram_warning_white;
                         break;
-                    case (int)PageTab.Summary:
+                    case (int)PageTab.CurrentConditions:
                         resource = Resource.Drawable.piktogram_summary_white;
                         break;
-                    case (int)PageTab.Table:
+                    case (int)PageTab.DayGraphs:
                         resource = Resource.Drawable.piktogram_table_white;
                         break;
-                    case (int)PageTab.Station:
+                    case (int)PageTab.Comment:
                         resource = Resource.Drawable.piktogram_stations_white;
                         break;
                 }
