@@ -1,7 +1,7 @@
 // Replacement for MvvmCross's data binding (MvvmCross.Binding and MvvmCross.Platforms.Android.Binding):
 // "Swiss" MvxBind descriptions read while a layout is inflated, fluent binding sets, source paths followed
 // through PropertyChanged, value converters by name, target bindings (custom ones from the registry, Click,
-// two-way Checked, or the target's property), with target updates made on the UI thread.
+// or the target's property), with target updates made on the UI thread.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -46,8 +46,6 @@ namespace MvvmCross.Binding.Bindings.Target
 
         protected object Target { get; }
 
-        protected static bool IsUpdatingTarget => _updatingTarget;
-
         public abstract Type TargetType { get; }
 
         public event EventHandler<object> ValueChanged;
@@ -83,25 +81,20 @@ namespace MvvmCross.Binding.Bindings.Target
     }
 
     /// <summary>
-    /// "CheckedChange": the bound command runs when the user changes the button's checked state.
+    /// "Checked" both ways: the button's checked state follows the source, and the user's changes go back.
     /// </summary>
     public class MvxButtonCheckedChangeBinding : MvxConvertingTargetBinding
     {
-        public static string Name = "CheckedChange";
-        private ICommand _command;
+        public static string Name = "Checked";
 
         public MvxButtonCheckedChangeBinding(CompoundButton button) : base(button)
         {
-            button.CheckedChange += (sender, args) =>
-            {
-                if (!IsUpdatingTarget && _command != null && _command.CanExecute(null))
-                    _command.Execute(null);
-            };
+            button.CheckedChange += (sender, args) => FireValueChanged(args.IsChecked);
         }
 
-        public override Type TargetType => typeof(ICommand);
+        public override Type TargetType => typeof(bool);
 
-        protected override void SetValueImpl(object target, object value) => _command = value as ICommand;
+        protected override void SetValueImpl(object target, object value) => ((CompoundButton)target).Checked = (bool)value;
     }
 
     internal class MvxViewClickBinding : MvxTargetBinding
@@ -120,18 +113,6 @@ namespace MvvmCross.Binding.Bindings.Target
         public override Type TargetType => typeof(ICommand);
 
         protected override void SetValueImpl(object target, object value) => _command = value as ICommand;
-    }
-
-    internal class MvxCompoundButtonCheckedBinding : MvxTargetBinding
-    {
-        public MvxCompoundButtonCheckedBinding(CompoundButton button) : base(button)
-        {
-            button.CheckedChange += (sender, args) => FireValueChanged(args.IsChecked);
-        }
-
-        public override Type TargetType => typeof(bool);
-
-        protected override void SetValueImpl(object target, object value) => ((CompoundButton)target).Checked = (bool)value;
     }
 
     internal class MvxPropertyInfoTargetBinding : MvxTargetBinding
@@ -191,8 +172,8 @@ namespace MvvmCross.Binding.Bindings.Target.Construction
         public void RegisterFactory(IMvxPluginTargetBindingFactory factory) => _factories.Add(factory);
 
         /// <summary>
-        /// A registered factory for the name and the target's type first, then Click, Checked, or the
-        /// target's property of that name.
+        /// A registered factory for the name and the target's type first, then Click, or the target's
+        /// property of that name.
         /// </summary>
         public IMvxTargetBinding CreateBinding(object target, string targetName)
         {
@@ -201,8 +182,6 @@ namespace MvvmCross.Binding.Bindings.Target.Construction
                 return factory.CreateBinding(target);
             if (targetName == "Click" && target is View view)
                 return new MvxViewClickBinding(view);
-            if (targetName == "Checked" && target is CompoundButton button)
-                return new MvxCompoundButtonCheckedBinding(button);
             var property = target.GetType().GetProperty(targetName)
                 ?? throw new InvalidOperationException("No binding " + targetName + " on " + target.GetType().Name);
             return new MvxPropertyInfoTargetBinding(target, property);
