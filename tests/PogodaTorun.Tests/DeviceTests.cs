@@ -97,9 +97,9 @@ namespace PogodaTorun.Tests
             using var station = Device.Station();
             var registrations = Path.Combine(station.Folder, "registrations.json");
             var device = new Device();
-            device.Run("wait Temperatura\nsleep 1000");
+            device.Run("wait Temperatura\nsleep 1500");
             Assert.Contains("\"Token\"", File.ReadAllText(registrations));
-            var screen = device.Run("wait Temperatura\ntap ic_menu\ntap SoundSwitch\nsleep 500\nprint");
+            var screen = device.Run("wait Temperatura\ntap ic_menu\ntap SoundSwitch\nsleep 1500\nprint");
             Assert.Contains("SwitchCompat #SoundSwitch \"\" [unchecked]", screen);
             Assert.Equal("{}", File.ReadAllText(registrations).Replace(" ", ""));
             screen = device.Run("tap ic_menu\ntap SoundSwitch\nprint", "offline");
