@@ -220,8 +220,6 @@ namespace Android.Media
 
         public event EventHandler Completion;
 
-        public event EventHandler Error;
-
         public bool IsPlaying { get; private set; }
 
         public void SetDataSource(string path) => Source = path;
@@ -243,7 +241,7 @@ namespace Android.Media
                 }
                 catch (Exception)
                 {
-                    Post(current, () => Error?.Invoke(this, EventArgs.Empty));
+                    // A source that can't be had never prepares, as no one listens for errors.
                 }
             });
         }
