@@ -1,4 +1,7 @@
+using System;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace PogodaTorun.Tests
@@ -40,11 +43,24 @@ namespace PogodaTorun.Tests
         public void DayGraphsAreDrawnWithTheirAxesValuesAndHours()
         {
             using var station = Device.Station();
+            // The sample's 24 hourly readings a series, moved into the last 23 hours: GraphView draws
+            // only the readings of its 25-hour window.
+            var now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            station.Write("graphsPogodaTorun-result.txt", string.Join("\n", File.ReadAllLines(Path.Combine(station.Folder, "graphsPogodaTorun-result.txt"))
+                .Select(series => string.Join("|", series.Split('|').Select((reading, i) => (now - (23 - i) * 3600) + reading.Substring(reading.IndexOf(',')))))));
+            var before = DateTime.Now;
             var screen = new Device().Run("wait Temperatura\ntap Wykresy\nwait Promieniowanie\nprint");
-            Assert.Equal(6, screen.Split("GraphView #GraphView 1080x600 labels: [").Length - 1);
+            var graphs = Regex.Matches(screen, @"GraphView #GraphView 1080x600 labels: \[(.*)\] lines: (\d+)");
+            Assert.Equal(6, graphs.Count);
             Assert.Contains("\"Ciśnienie atmosferyczne (hPa)\"", screen);
             Assert.Contains("labels: [-4, -3, -2, -1, 0, 1, ", screen);
-            Assert.Contains("21, 23, 01, 03, 05, (h)]", screen);
+            // Hour labels every 2 hours from the hour the graphs were loaded in.
+            Assert.Contains(new[] { before, DateTime.Now }, time => graphs[0].Groups[1].Value.EndsWith(
+                string.Join(", ", Enumerable.Range(0, 13).Select(i => ((time.Hour + 2 * i) % 24).ToString("00"))) + ", (h)"));
+            // The axes take 6 lines more than the labels (arrows, axes, a gridline per value and per
+            // two hours); the readings line takes one more a reading.
+            foreach (Match graph in graphs)
+                Assert.Equal(graph.Groups[1].Value.Split(", ").Length + 6 + 24, int.Parse(graph.Groups[2].Value));
         }
 
         [Fact]
