@@ -13,7 +13,7 @@ namespace PogodaTorun.Tests
         static readonly string Build = Path.GetRelativePath(Path.Combine(AppContext.BaseDirectory, "../../.."), AppContext.BaseDirectory);
         static readonly string Root = Path.Combine(AppContext.BaseDirectory, "../../../../..");
 
-        public readonly string Data = Directory.CreateTempSubdirectory("device").FullName;
+        public readonly string Data = Phone.TempFolder("device");
 
         /// <summary>
         /// The station server replacement on a copy of its sample data.

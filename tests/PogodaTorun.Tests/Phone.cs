@@ -24,10 +24,20 @@ namespace PogodaTorun.Tests
     {
         public static readonly string Assets = Path.Combine(AppContext.BaseDirectory, "../../../../../002_PogodaTorunDroid/Assets");
 
-        public readonly string Folder = Directory.CreateTempSubdirectory("phone").FullName;
+        public readonly string Folder = TempFolder("phone");
         public readonly List<IMvxViewModel> Shown = new List<IMvxViewModel>();
         public readonly List<string> Dialogs = new List<string>();
         public readonly List<string> Hub = new List<string>();
+
+        /// <summary>
+        /// A temp folder that is deleted when the test run ends.
+        /// </summary>
+        public static string TempFolder(string prefix)
+        {
+            var folder = Directory.CreateTempSubdirectory(prefix).FullName;
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) => Directory.Delete(folder, true);
+            return folder;
+        }
 
         public Phone(string culture = "pl-PL")
         {
