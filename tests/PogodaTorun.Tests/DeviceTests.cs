@@ -16,7 +16,7 @@ namespace PogodaTorun.Tests
         public void LaunchCreatesThePushChannelAndOpensTheMainScreenOnCurrentConditions()
         {
             using var station = Device.Station();
-            var screen = new Device().Run("wait Temperatura\nprint");
+            var screen = new Device().Run("wait Temperatura\nwait Stacja Meteorologiczna\nprint");
             Assert.Contains("channel: PogodaWToruniuChannel \"Ostrzeżenia pogodowe\"", screen);
             Assert.Contains("MainActivity", screen);
             foreach (var caption in new[] { "\"Teraz\"", "\"Wykresy\"", "\"Prognoza\"", "\"Komentarz\"", "(drawer closed)" })
@@ -29,7 +29,8 @@ namespace PogodaTorun.Tests
         {
             using var station = Device.Station();
             var device = new Device();
-            var screen = device.Run("wait Temperatura\nprint");
+            // The reading is cached just after it is shown: the device waits a while before it quits.
+            var screen = device.Run("wait Temperatura\nsleep 1000\nprint");
             Assert.Contains("\"Kierunek wiatru\"\n              TextView \"SW\"\n              TextView \"225°\"", screen);
             station.Server.Dispose();
             Station.Age(Path.Combine(device.Data, "current.json"), 90);
@@ -86,7 +87,7 @@ namespace PogodaTorun.Tests
         public void TabBarMarksTheSelectedTabAndTheInfoBarFollowsIt()
         {
             using var station = Device.Station();
-            var screen = new Device().Run("wait Temperatura\ntap Prognoza\nwait Zjawiska\nprint");
+            var screen = new Device().Run("wait Temperatura\ntap Prognoza\nwait Zjawiska\nwait Ostrzeżenie meteorologiczne\nprint");
             Assert.Contains("src=piktogram_warning_blue\n          TextView \"Prognoza\" color=#F8DC04", screen);
             Assert.Contains("src=piktogram_summary_white\n          TextView \"Teraz\" color=#135FA5", screen);
             Assert.Contains("#tvMatchingWarning \"   *** Ostrzeżenie meteorologiczne", screen);
