@@ -15,14 +15,15 @@ namespace PogodaTorun.Core
         public TabsObject TabsObject { get; set; }
 
         /// <summary>
-        /// likeModal is accepted but never stored, so LikeModal always stays false.
+        /// likeModal is kept in LikeModal.
         /// </summary>
         public BackToViewModelHint( Type viewmodelToClose, bool likeModal = false ) : base( (MvxBundle)null )
         {
             ViewModelToClose = viewmodelToClose;
+            LikeModal = likeModal;
         }
 
-        public BackToViewModelHint( Type viewmodelToClose, Type toViewModel, bool likeModal = false ) : this( viewmodelToClose, false )
+        public BackToViewModelHint( Type viewmodelToClose, Type toViewModel, bool likeModal = false ) : this( viewmodelToClose, likeModal )
         {
             ToViewModel = toViewModel;
         }

@@ -120,6 +120,7 @@ namespace PogodaTorun.Core
             catch(Exception ex)
             {
                 System.Console.WriteLine(ex.Message);
+                throw;
             }
         }
 

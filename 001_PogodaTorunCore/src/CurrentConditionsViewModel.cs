@@ -125,6 +125,7 @@ namespace PogodaTorun.Core
             {
                 Console.WriteLine(ex.Message);
                 AppCenterService.TrackError(ex);
+                throw;
             }
         }
 

@@ -117,6 +117,7 @@ namespace PogodaTorun.Core
             {
                 Console.WriteLine(ex.Message);
                 AppCenterService.TrackError(ex);
+                throw;
             }
         }
 

@@ -134,6 +134,7 @@ namespace PogodaTorun.Core
             {
                 Console.WriteLine(ex.Message);
                 AppCenterService.TrackError(ex);
+                throw;
             }
         }
 

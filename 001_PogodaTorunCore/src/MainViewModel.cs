@@ -521,11 +521,11 @@ namespace PogodaTorun.Core
         private void ManageNotifications(RegisterNotificationsMessage message)
         {
             // Driven by a message rather than the switch, so it runs regardless of the menu or
-            // connectivity. Unlike CheckedChangedCommand, it does not write
-            // NotificationsEverDecided.
+            // connectivity. An opt-out writes NotificationsEverDecided, so ViewAppeared keeps it.
             if (message.Unregister)
             {
                 _settings.AddOrUpdateValue("NotificationsEnabled", false);
+                _settings.AddOrUpdateValue("NotificationsEverDecided", true);
                 IsNotificationsEnabled = false;
                 _notificationHub.Unregister();
             }
@@ -564,8 +564,8 @@ namespace PogodaTorun.Core
             }
 
             // Without a stored tab this reopens the current one, which does not navigate because
-            // the index is unchanged. If SelectedTab is null, the cast throws.
-            ChangeTab((int)SelectedTab);
+            // the index is unchanged. With no tab selected yet, ViewAppearing picks one.
+            if (SelectedTab != null) ChangeTab((int)SelectedTab);
         }
 
         // Belongs to MainViewModel because there's where the source of sound URL is being stored

@@ -15,7 +15,7 @@ namespace PogodaTorun.Core
         {
             try
             {
-                var httpClient = new HttpClient();
+                using var httpClient = new HttpClient();
                 httpClient.BaseAddress = new Uri( WeatherRepository.Host("https://weatherdata.example"));
                 var request = new HttpRequestMessage()
                 {
@@ -43,8 +43,8 @@ namespace PogodaTorun.Core
                         break;
                 }
                 request.Content = new FormUrlEncodedContent(postData);
-                HttpResponseMessage response = await httpClient.SendAsync(request);
-                var reader = new System.IO.StreamReader(await response.Content.ReadAsStreamAsync());
+                using HttpResponseMessage response = await httpClient.SendAsync(request);
+                using var reader = new System.IO.StreamReader(await response.Content.ReadAsStreamAsync());
                 string retVal = reader.ReadToEnd();
                 if( retVal.Contains( "Success" ) )
                 {

@@ -44,8 +44,7 @@ namespace PogodaTorun.Core
                 {
                     model.Parameters.Add(new ParameterModel(Translator.GetText("Wind"), values[16], " m/s"));
                 }
-                // A wind direction that fails to parse becomes "-", which never contains "--", so
-                // this row is added even when the value is missing.
+                // A wind direction that fails to parse becomes "--", so that row is left out too.
                 if (!WindDirection(values[17]).Contains("--"))
                 {
                     model.Parameters.Add(new ParameterModel(Translator.GetText("WindDirection"), WindDirection(values[17]), WindDirectionDeg(values[17])));
@@ -342,7 +341,7 @@ namespace PogodaTorun.Core
             if (double.TryParse(direction, out val))
                 return WindDirectionSymbol(val);
 
-            return "-";
+            return "--";
         }
 
         private string WindDirectionDeg(string direction)

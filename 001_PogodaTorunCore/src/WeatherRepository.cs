@@ -33,7 +33,7 @@ namespace PogodaTorun.Core
             var currCondUri = new Uri(Host("https://weatherdata.example") + "/~station/vaisala/wynik.php?v=" + DateTime.UtcNow.ToString(), UriKind.Absolute);
             try
             {
-                var httpClient = new HttpClient();
+                using var httpClient = new HttpClient();
                 var currCondHtml = await httpClient.GetStringAsync(currCondUri);
                 return stringHelper.ParseCurrentConditions( currCondHtml );
             }
@@ -48,7 +48,7 @@ namespace PogodaTorun.Core
             var currCondUri = new Uri(Host("https://weatherdata.example") + "/~station/vaisala/graphsPogodaTorun-result.php?v=" + DateTime.UtcNow.ToString(), UriKind.Absolute);
             try
             {
-                var httpClient = new HttpClient();
+                using var httpClient = new HttpClient();
                 var xmlData = await httpClient.GetStringAsync(currCondUri);
                 // Graph parsing is awaited, unlike the other parsers.
                 return await stringHelper.ParseGraphsData( xmlData );
@@ -64,7 +64,7 @@ namespace PogodaTorun.Core
             var currCondUri = new Uri(Host("https://weatherdata.example") + "/~station/vaisala/wynik-prognoza-new.php?v=" + DateTime.UtcNow.ToString(), UriKind.Absolute);
             try
             {
-                var httpClient = new HttpClient();
+                using var httpClient = new HttpClient();
                 var currCondHtml = await httpClient.GetStringAsync(currCondUri);
                 return stringHelper.ParseForcastData( currCondHtml );
             }
@@ -79,7 +79,7 @@ namespace PogodaTorun.Core
             var currCondUri = new Uri(Host("https://weatherdata.example") + "/~station/vaisala/wynik-komentarz.php?v=" + DateTime.UtcNow.ToString(), UriKind.Absolute);
             try
             {
-                var httpClient = new HttpClient();
+                using var httpClient = new HttpClient();
                 var comment = await httpClient.GetStringAsync(currCondUri);
                 // Order matters: newline expansion adds five spaces, the next pass shortens runs
                 // of ten spaces, and the last two remove the indent added before those headings.
@@ -96,7 +96,7 @@ namespace PogodaTorun.Core
             var uri = new Uri((isFacultyInfo ? Host("https://weatherdata.example") + "/~station/vaisala/wynik-pasek-wydzial.php?v=" : Host("https://weatherdata.example") + "/~station/vaisala/wynik-ostrzezenie.php?v=") + DateTime.UtcNow.ToString(), UriKind.Absolute);
             try
             {
-                var httpClient = new HttpClient();
+                using var httpClient = new HttpClient();
                 var text = await httpClient.GetStringAsync(uri);
                 // The prefix visually separates the banner text.
                 return "   *** " + text;
@@ -112,7 +112,7 @@ namespace PogodaTorun.Core
             var uri = new Uri(Host("https://weatherdata.example") + "/~station/vaisala/wynik-adresmp3.php?v=" + DateTime.UtcNow.ToString(), UriKind.Absolute);
             try
             {
-                var httpClient = new HttpClient();
+                using var httpClient = new HttpClient();
                 var comment = await httpClient.GetStringAsync(uri);
                 // The reply is a path; newlines are stripped before it is joined to the host.
                 return Host("https://weatherportal.example") + comment.Replace("\n", string.Empty);

@@ -43,9 +43,11 @@ namespace PogodaTorun.Tests
             using var station = new Station();
             var phone = new Phone();
             var main = phone.Start<MainViewModel>();
-            main.ViewAppearing();
             var settings = Mvx.IoCProvider.Resolve<ISettings>();
             var messenger = Mvx.IoCProvider.Resolve<IMvxMessenger>();
+            messenger.Publish(new OpenTabMessage(this));
+            Assert.Null(main.SelectedTab);
+            main.ViewAppearing();
 
             settings.AddOrUpdateValue(Constants.PageToOpen, PageTab.Forecast);
             messenger.Publish(new OpenTabMessage(this));
@@ -58,8 +60,6 @@ namespace PogodaTorun.Tests
             Assert.Equal(shown, phone.Shown.Count);
         }
 
-        // FAULT (for the lead): OpenTab sets SelectedTab before ChangeTab, which then sees no change and does not
-        // navigate, so the tab bar shows the stored tab while the page stays on the old one.
         [Fact]
         public void AnOpenTabMessageShowsTheStoredTabsPage()
         {
@@ -108,6 +108,17 @@ namespace PogodaTorun.Tests
             Assert.Equal((true, true, "register"), (main.IsNotificationsEnabled, Saved(Constants.NotificationsEnabled), phone.Hub.Last()));
             messenger.Publish(new RegisterNotificationsMessage(this, null, true));
             Assert.Equal((false, false, "unregister"), (main.IsNotificationsEnabled, Saved(Constants.NotificationsEnabled), phone.Hub.Last()));
+        }
+
+        [Fact]
+        public void AnUnregisterMessageKeepsNotificationsOffOnTheNextAppearance()
+        {
+            var phone = new Phone();
+            var main = phone.Start<MainViewModel>();
+            Mvx.IoCProvider.Resolve<IMvxMessenger>().Publish(new RegisterNotificationsMessage(this, null, true));
+            main.ViewAppeared();
+            Assert.False(main.IsNotificationsEnabled);
+            Assert.Equal(new[] { "unregister", "unregister" }, phone.Hub);
         }
     }
 }
