@@ -34,8 +34,8 @@ namespace PogodaTorun.Droid
         }
 
         /// <summary>
-        /// async void: the caller cannot await it, and an exception from the delegate is not
-        /// returned to the caller.
+        /// async void: the caller cannot await it, so an exception from the delegate is tracked
+        /// here and not thrown.
         /// </summary>
         public async void TrackTimedEvent(string eventName, Delegates.MetricDelegate @delegate)
         {
@@ -43,7 +43,14 @@ namespace PogodaTorun.Droid
             // completes.
             using (AnalyticsMetrics.TrackTimedEvent(eventName))
             {
-                await @delegate();
+                try
+                {
+                    await @delegate();
+                }
+                catch (Exception ex)
+                {
+                    Crashes.TrackError(ex);
+                }
             }
         }
     }

@@ -25,8 +25,8 @@ namespace PogodaTorun.Droid
         public static readonly string GLOBAL_PUSH_CHANNEL_ID = "PogodaWToruniuChannel";
 
         /// <summary>
-        /// Failures are swallowed, so registration never throws to the caller; an empty token skips
-        /// the API call.
+        /// Failures are tracked, not thrown, so registration never throws to the caller; an empty
+        /// token skips the API call.
         /// </summary>
         public async Task Register()
         {
@@ -43,7 +43,7 @@ namespace PogodaTorun.Droid
             }
             catch (Exception e)
             {
-
+                Crashes.TrackError(e);
             }
         }
 

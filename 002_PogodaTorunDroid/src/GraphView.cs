@@ -58,7 +58,8 @@ namespace PogodaTorun.Droid
                     // and gets drawn once OnSizeChanged runs.
                     if ((int)CanvasWidth == 0 || (int)CanvasHeight == 0) return;
                     // Paint and path are recreated here, so stroke and text size follow the
-                    // current canvas width.
+                    // current canvas width; the old ones are disposed first.
+                    ReleaseData();
                     InitializeGraph();
                     mBitmap = Bitmap.CreateBitmap((int)CanvasWidth, (int)CanvasHeight, Bitmap.Config.Argb4444);
                     mCanvas = new Canvas(mBitmap);
@@ -102,6 +103,7 @@ namespace PogodaTorun.Droid
                 CanvasHeight = h;
                 CanvasWidth = w;
 
+                ReleaseData();
                 InitializeGraph();
                 mBitmap = Bitmap.CreateBitmap((int)CanvasWidth, (int)CanvasHeight, Bitmap.Config.Argb4444);
                 mCanvas = new Canvas(mBitmap);
@@ -155,12 +157,13 @@ namespace PogodaTorun.Droid
                     double periodFromMidnightOfYesterday = (midnightOfYesterday.UnixTimeStampToDateTime(model.Times[i], true) - midnightOfYesterday).TotalSeconds;
                     // Readings older than the start of the window are skipped, and the line starts
                     // from the first kept point.
-                    if (periodFromMidnightOfYesterday < 0) continue;
+                    if (periodFromMidnightOfYesterday < 0) { oldx = -1; continue; }
 
                     y = (model.Values[i] - min) / fullRange * (GraphBottomLevel - GraphTopLevel);
                     // The x axis spans 25 hours, so one hour is GraphWidth / 25, matching the hour
                     // labels below.
                     x = GraphWidth * periodFromMidnightOfYesterday / (25 * 3600);
+                    if (oldx < 0) { oldx = x; oldy = y; }
                     DrawLine(GraphLeft + oldx, GraphLeft + x, GraphBottomLevel - oldy, GraphBottomLevel - y);
                     oldy = y;
                     oldx = x;

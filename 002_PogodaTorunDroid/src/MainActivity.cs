@@ -120,8 +120,8 @@ namespace PogodaTorun.Droid
         }
 
         /// <summary>
-        /// Unhooks the handlers added in OnCreate and cancels the token source; the media player is
-        /// not released here.
+        /// Unhooks the handlers added in OnCreate, cancels the token source and releases the media
+        /// player.
         /// </summary>
         protected override void OnDestroy()
         {
@@ -130,6 +130,7 @@ namespace PogodaTorun.Droid
             soundButton.Click -= SoundButtonClick;
             drawerLayout.DrawerClosed -= SetFlyoutHidden;
             _tokenSource.Cancel();
+            mediaPlayer?.Release();
         }
 
         public override void OnBackPressed()
@@ -259,6 +260,7 @@ namespace PogodaTorun.Droid
                 catch (Exception ex)
                 {
                     System.Console.WriteLine(ex.Message);
+                    soundButton.SetBackgroundResource(Resource.Drawable.piktogram_play);
                 }
             }
         }

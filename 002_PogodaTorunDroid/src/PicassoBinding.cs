@@ -29,8 +29,9 @@ namespace PogodaTorun.Droid
             if (value != null)
             {
                 // The bound value is a drawable resource name; GetIdentifier returns zero when no
-                // drawable has that name.
+                // drawable has that name, and the image is then left as it is.
                 int id = view.Resources.GetIdentifier(value.ToString(), "drawable", view.Context.PackageName);
+                if (id == 0) return;
                 // NoCache skips Picasso's memory cache so each change loads the drawable fresh; a
                 // null value leaves the old image in place.
                 Picasso.With(view.Context).Load(id).MemoryPolicy(MemoryPolicy.NoCache).Into(view);

@@ -19,7 +19,7 @@ namespace PogodaTorun.Droid
     public class PushMessageHandlerService : FirebaseMessagingService
     {
         // Handles messages that reach the app while it runs; the data title and message read here
-        // are not used.
+        // stand in for a data-only message's missing notification.
         public override void OnMessageReceived(RemoteMessage message)
         {
             string title = string.Empty;
@@ -29,16 +29,15 @@ namespace PogodaTorun.Droid
 
             IMvxAndroidCurrentTopActivity topActivity = Mvx.IoCProvider.Resolve<IMvxAndroidCurrentTopActivity>();
 
-            if (topActivity is not null)
+            if (topActivity?.Activity is not null)
             {
                 // Dialogs must be built on the UI thread of the current top activity.
                 topActivity.Activity.RunOnUiThread(() =>
                 {
-                    // Uses the notification payload; a data-only message leaves this null and
-                    // Notify would throw.
+                    // Uses the notification payload; a data-only message leaves this null.
                     var notification = message.GetNotification();
                     var notificationService = Mvx.IoCProvider.Resolve<INotification>();
-                    notificationService.Notify(notification.Title, notification.Body);
+                    notificationService.Notify(notification?.Title ?? title, notification?.Body ?? body);
                     Analytics.TrackEvent("Push_CaughtNotificationInApp");
                 });
             }

@@ -266,6 +266,13 @@ namespace Android.Media
             sound = null;
         }
 
+        public void Release()
+        {
+            Reset();
+            lock (Players)
+                Players.Remove(this);
+        }
+
         private void Post(int current, Action action) => Looper.MainLooper.Post(() =>
         {
             if (current == generation)

@@ -128,8 +128,9 @@ namespace PogodaTorun.Tests
         public void APushWhileRunningShowsADialogAndALaunchFromANotificationOpensTheForecast()
         {
             using var station = Device.Station();
-            var screen = new Device().Run("wait Temperatura\npush Ostrzeżenie|Silny wiatr do 70 km/h\nwait Silny wiatr\nprint");
+            var screen = new Device().Run("wait Temperatura\npush Ostrzeżenie|Silny wiatr do 70 km/h\nwait Silny wiatr\nprint\ntap Ok\nback\npush Ostrzeżenie|Burza\nprint");
             Assert.Contains("dialog: \"Pogoda w Toruniu\" \"Silny wiatr do 70 km/h\" [Ok]", screen);
+            Assert.Matches(@"\(home screen\)\n(channel:.*\n)*$", screen);
             screen = new Device().Run("wait Zjawiska\nprint", "--from-notification");
             Assert.Contains("src=piktogram_warning_blue", screen);
             Assert.Contains("\"15 .12\"", screen);
@@ -139,12 +140,13 @@ namespace PogodaTorun.Tests
         public void SoundButtonPlaysTheCommentAndStopsIt()
         {
             using var station = Device.Station();
-            var screen = new Device().Run("wait Temperatura\ntap soundButton\nwait audio: playing\nprint\ntap soundButton\nprint");
+            var screen = new Device().Run("wait Temperatura\ntap soundButton\nwait audio: playing\nprint\ntap soundButton\nprint\ntap soundButton\nwait piktogram_mute\nback\nprint");
             var screens = screen.Split("MainActivity\n");
             Assert.Contains("#soundButton \"\" src=piktogram_mute", screens[1]);
             Assert.Contains("audio: playing " + station.Server.BaseUrl + "/mp3/komentarz.mp3", screens[1]);
             Assert.Contains("#soundButton \"\" src=piktogram_play", screens[2]);
             Assert.DoesNotContain("audio:", screens[2]);
+            Assert.Matches(@"\(home screen\)\n(channel:.*\n)*$", screen);
         }
 
         [Fact]
