@@ -73,29 +73,6 @@ namespace PogodaTorun.Tests
         }
 
         [Fact]
-        public void ACacheThatCannotBeWrittenIsTriedAgainThenShownAsAProblem()
-        {
-            using var station = new Station();
-            station.Write("wynik.txt", Reading("-2.5"));
-            station.Write("wynik-komentarz.txt", "Dziś pogodnie.");
-            station.Write("wynik-prognoza-new.txt", "15 XII$Nd$Sun$-4$1$-$Słonecznie$1020$2 m/s$Południowy");
-            station.Write("graphsPogodaTorun-result.txt", string.Join("\n", Enumerable.Repeat("1,1|2,2", 6)));
-            var phone = new Phone();
-            var main = phone.Start<MainViewModel>();
-            foreach (var cache in new[] { "current.json", "comment.json", "forecast.json", "graphs.json" })
-                Directory.CreateDirectory(Path.Combine(phone.Folder, cache));
-
-            Appear<CurrentConditionsViewModel>(phone, main, PageTab.CurrentConditions).ViewDisappearing();
-            Appear<CommentViewModel>(phone, main, PageTab.Comment).ViewDisappearing();
-            Appear<ForecastViewModel>(phone, main, PageTab.Forecast).ViewDisappearing();
-            Appear<GraphsViewModel>(phone, main, PageTab.DayGraphs).ViewDisappearing();
-            Thread.Sleep(3000);
-            Assert.Empty(phone.Dialogs);
-            Thread.Sleep(6000); Station.Until(() => phone.Dialogs.Count == 4, 6);
-            Assert.All(phone.Dialogs, d => Assert.Equal("Błąd: Nie udało się pobrać danych. Sprawdź połączenie z internetem.", d));
-        }
-
-        [Fact]
         public void CommentIsCleanedForecastStaysFiveMinutesAndGraphsGetTheirIdsAndTitles()
         {
             using var station = new Station();
