@@ -41,7 +41,7 @@ namespace PogodaTorun.Tests
                 options = Array.FindAll(options, o => o != "offline");
             }
             start.ArgumentList.Add(Path.Combine(Root, "stubs/Device", Build, "PogodaTorun.Device.dll"));
-            start.ArgumentList.Add(Path.Combine(Root, "002_PogodaTorunDroid", Build, "PogodaTorun.Droid.dll"));
+            start.ArgumentList.Add(Path.Combine(Root, "PogodaTorun.Droid", Build, "PogodaTorun.Droid.dll"));
             foreach (var option in new[] { "--data", Data, "--lang", "pl" })
                 start.ArgumentList.Add(option);
             foreach (var option in options)

@@ -22,7 +22,7 @@ namespace PogodaTorun.Tests
     /// </summary>
     public class Phone : MvxSetup, IMvxViewPresenter, INotification, IPogodaTorunAppCenterService, INotificationHub, IMvxResourceLoader
     {
-        public static readonly string Assets = Path.Combine(AppContext.BaseDirectory, "../../../../../002_PogodaTorunDroid/Assets");
+        public static readonly string Assets = Path.Combine(AppContext.BaseDirectory, "../../../../../PogodaTorun.Droid/Assets");
 
         public readonly string Folder = TempFolder("phone");
         public readonly List<IMvxViewModel> Shown = new List<IMvxViewModel>();
