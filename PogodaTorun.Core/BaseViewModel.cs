@@ -79,7 +79,7 @@ namespace PogodaTorun.Core
 				if (Equals(textSource, value))
 					return;
 
-				textSource = value ?? new MvxLanguageBinder("PogodaTorun", GetType().Name);
+				textSource = value ?? new MvxLanguageBinder(Constants.GeneralNamespace, GetType().Name);
 
 				// The computed texts depend on the binder, so bindings are told they changed.
 				RaisePropertyChanged(() => RefreshInfo);
@@ -173,7 +173,7 @@ namespace PogodaTorun.Core
 			NavigationService = Mvx.IoCProvider.Resolve<IMvxNavigationService>();
 			Notification = Mvx.IoCProvider.Resolve<INotification>();
 			AppCenterService = Mvx.IoCProvider.Resolve<IPogodaTorunAppCenterService>();
-			TextSource = new MvxLanguageBinder("PogodaTorun", GetType().Name);
+			TextSource = new MvxLanguageBinder(Constants.GeneralNamespace, GetType().Name);
 			ProgressView = new ProgressViewModel();
 		}
 

@@ -115,7 +115,7 @@ namespace PogodaTorun.Core
             {
                 var serializedResult = Newtonsoft.Json.JsonConvert.SerializeObject(data);
                 fileStore = Mvx.IoCProvider.Resolve<MvvmCross.Plugin.File.IMvxFileStore>();
-                fileStore.WriteFile("comment.json", serializedResult);
+                fileStore.WriteFile(Constants.JsonCommentFilename, serializedResult);
             }
             catch(Exception ex)
             {
@@ -130,7 +130,7 @@ namespace PogodaTorun.Core
 
             fileStore = Mvx.IoCProvider.Resolve<MvvmCross.Plugin.File.IMvxFileStore>();
             // A missing file leaves the text null or empty, so nothing is restored.
-            fileStore.TryReadTextFile("comment.json", out text);
+            fileStore.TryReadTextFile(Constants.JsonCommentFilename, out text);
             
             if (text != null && text != string.Empty)
             {

@@ -50,7 +50,7 @@ namespace PogodaTorun.Core
         public const string PageToOpen = "PageToOpen";
 
         /// <summary>
-        /// These keys must match the literals used in MainViewModel.
+        /// Settings keys of the push notifications choice.
         /// </summary>
         public const string NotificationsEnabled = "NotificationsEnabled";
         public const string NotificationsEverDecided = "NotificationsEverDecided";

@@ -119,7 +119,7 @@ namespace PogodaTorun.Core
             try
             {
                 string jsonToSave = JsonConvert.SerializeObject(offlineData);
-                fileStore.WriteFile("current.json", jsonToSave);
+                fileStore.WriteFile(Constants.JsonCurrentConditionsFilename, jsonToSave);
             }
             catch (Exception ex)
             {
@@ -133,7 +133,7 @@ namespace PogodaTorun.Core
         {
             // An empty or unreadable file leaves the view model unchanged.
             string fileContent = string.Empty;
-            fileStore.TryReadTextFile("current.json", out fileContent);
+            fileStore.TryReadTextFile(Constants.JsonCurrentConditionsFilename, out fileContent);
             if (fileContent != null && fileContent != string.Empty)
             {
                 try

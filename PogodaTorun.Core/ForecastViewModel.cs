@@ -111,7 +111,7 @@ namespace PogodaTorun.Core
             try
             {
                 string jsonToSave = JsonConvert.SerializeObject(offlineData);
-                fileStore.WriteFile("forecast.json", jsonToSave);
+                fileStore.WriteFile(Constants.JsonForecastFilename, jsonToSave);
             }
             catch (Exception ex)
             {
@@ -125,7 +125,7 @@ namespace PogodaTorun.Core
         {
             string fileContent = string.Empty;
             // Missing or empty file: Forecast and DataRefreshTime keep their current values.
-            fileStore.TryReadTextFile("forecast.json", out fileContent);
+            fileStore.TryReadTextFile(Constants.JsonForecastFilename, out fileContent);
             if (fileContent != null && fileContent != string.Empty)
             {
                 try

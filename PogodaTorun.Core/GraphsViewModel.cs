@@ -67,37 +67,37 @@ namespace PogodaTorun.Core
             ProgressView.Show();
             try
             {
-                DateTime test = DateTime.Now;
-                DebugTimeDifference(test, "START");
+                DateTime debugTime = DateTime.Now;
+                DebugTimeDifference(debugTime, "START");
                 _graphObservations = null;
 
                 #region LoadGraphData
                 _graphObservations = await weatherRepository.GetDayGraphData();
                 #endregion LoadGraphData
 
-                DebugTimeDifference(test, "data loaded");
+                DebugTimeDifference(debugTime, "data loaded");
                 // A null result keeps the previous graph items and the previous cached file.
                 if (_graphObservations != null)
                 {
                     // All graph items get the same timestamp, taken once here.
                     DayGraphsItemsFromModel(_graphObservations, DateTime.Now);
-                    DebugTimeDifference(test, "DayGraphsItemsFromModel done");
+                    DebugTimeDifference(debugTime, "DayGraphsItemsFromModel done");
                     // Set before SaveOfflineData, which reads DataRefreshTime.Value.
                     DataRefreshTime = DateTime.Now;
                     try
                     {
                         SaveOfflineData();
-                        DebugTimeDifference(test, "SaveOfflineData done");
+                        DebugTimeDifference(debugTime, "SaveOfflineData done");
                     }
                     catch
                     {
                         ProgressView.Hide();
-                        DebugTimeDifference(test, "Progress view hide");
+                        DebugTimeDifference(debugTime, "Progress view hide");
                         // Waits 5 seconds and retries the save once; a second failure goes to the
                         // outer catch and is shown as a connection problem.
                         await Task.Delay(5000);
                         SaveOfflineData();
-                        DebugTimeDifference(test, "SaveOfflineData 2 try done");
+                        DebugTimeDifference(debugTime, "SaveOfflineData 2 try done");
                     }
                 }
 
@@ -128,7 +128,7 @@ namespace PogodaTorun.Core
             try
             {
                 string jsonToSave = JsonConvert.SerializeObject(offlineData);
-                fileStore.WriteFile("graphs.json", jsonToSave);
+                fileStore.WriteFile(Constants.JsonGraphsFilename, jsonToSave);
             }
             catch (Exception ex)
             {
@@ -141,7 +141,7 @@ namespace PogodaTorun.Core
         void LoadOfflineData()
         {
             string fileContent = string.Empty;
-            fileStore.TryReadTextFile("graphs.json", out fileContent);
+            fileStore.TryReadTextFile(Constants.JsonGraphsFilename, out fileContent);
             if (fileContent != null && fileContent != string.Empty)
             {
                 try
@@ -196,8 +196,7 @@ namespace PogodaTorun.Core
             // 5.
             if (graphObservations.Temperature != null)
             {
-                var temp = ExtractDayGraphItem(graphObservations.Temperature, TextSource.GetText("GraphTitleTemperature"), time, 0);
-                graphItems.Add(temp);
+                graphItems.Add(ExtractDayGraphItem(graphObservations.Temperature, TextSource.GetText("GraphTitleTemperature"), time, 0));
             }
 
             if (graphObservations.AirPressure != null)

@@ -164,7 +164,7 @@ namespace PogodaTorun.Core
             get
             {
                 // For example, with SelectedTab set to Forecast this returns InfoBarTextExternal.
-                if (SelectedTab.HasValue && ((int)SelectedTab.Value == 0 || SelectedTab.Value == PageTab.DayGraphs))
+                if (SelectedTab.HasValue && (SelectedTab.Value == PageTab.CurrentConditions || SelectedTab.Value == PageTab.DayGraphs))
                     return InfoBarTextFaculty;
 
                 return InfoBarTextExternal;
@@ -308,14 +308,14 @@ namespace PogodaTorun.Core
                         _notificationHub.Register();
                         // Writing NotificationsEverDecided stops ViewAppeared from defaulting to
                         // enabled on later launches.
-                        _settings.AddOrUpdateValue("NotificationsEnabled", true);
-                        _settings.AddOrUpdateValue("NotificationsEverDecided", true);
+                        _settings.AddOrUpdateValue(Constants.NotificationsEnabled, true);
+                        _settings.AddOrUpdateValue(Constants.NotificationsEverDecided, true);
                         return;
                     }
 
                     _notificationHub.Unregister();
-                    _settings.AddOrUpdateValue("NotificationsEnabled", false);
-                    _settings.AddOrUpdateValue("NotificationsEverDecided", true);
+                    _settings.AddOrUpdateValue(Constants.NotificationsEnabled, false);
+                    _settings.AddOrUpdateValue(Constants.NotificationsEverDecided, true);
                     return;
                 }
 
@@ -401,9 +401,9 @@ namespace PogodaTorun.Core
         {
             // Only a non-null model with a non-null Tab changes the selection. Otherwise the
             // current selection stays, and ViewAppearing falls back to tab 0.
-            if (parameter is var tabNavigationModel && tabNavigationModel?.Tab != null)
+            if (parameter?.Tab != null)
             {
-                SelectedTab = tabNavigationModel.Tab;
+                SelectedTab = parameter.Tab;
             }
         }
 
@@ -432,10 +432,8 @@ namespace PogodaTorun.Core
         {
             base.ViewAppeared();
 
-            // Both keys match Constants.NotificationsEverDecided and
-            // Constants.NotificationsEnabled.
-            var everDecided = _settings.GetValue("NotificationsEverDecided", false);
-            var enabled = _settings.GetValue("NotificationsEnabled", false);
+            var everDecided = _settings.GetValue(Constants.NotificationsEverDecided, false);
+            var enabled = _settings.GetValue(Constants.NotificationsEnabled, false);
 
             // A user who never decided counts as opted in. After a decision, the stored choice
             // wins.
@@ -524,14 +522,14 @@ namespace PogodaTorun.Core
             // connectivity. An opt-out writes NotificationsEverDecided, so ViewAppeared keeps it.
             if (message.Unregister)
             {
-                _settings.AddOrUpdateValue("NotificationsEnabled", false);
-                _settings.AddOrUpdateValue("NotificationsEverDecided", true);
+                _settings.AddOrUpdateValue(Constants.NotificationsEnabled, false);
+                _settings.AddOrUpdateValue(Constants.NotificationsEverDecided, true);
                 IsNotificationsEnabled = false;
                 _notificationHub.Unregister();
             }
             else
             {
-                _settings.AddOrUpdateValue("NotificationsEnabled", true);
+                _settings.AddOrUpdateValue(Constants.NotificationsEnabled, true);
                 IsNotificationsEnabled = true;
                 _notificationHub.Register();
             }
@@ -541,15 +539,13 @@ namespace PogodaTorun.Core
         {
             // The order must match the PageTab indexes 0..3 used by ChangeTab and the tab
             // commands.
-            var tabs = new List<string>
+            Tabs = new List<string>
             {
                 TextSource.GetText("CurrentConditions"),
                 TextSource.GetText("DayGraphs"),
                 TextSource.GetText("Forecast"),
                 TextSource.GetText("Comment")
             };
-
-            Tabs = tabs;
         }
 
         private void OpenTab(OpenTabMessage obj)

@@ -13,7 +13,7 @@ namespace PogodaTorun.Core
         /// <summary>
         /// A new binder is created on every access, so each Translator.GetText call builds one.
         /// </summary>
-        public IMvxLanguageBinder Translator => new MvxLanguageBinder("PogodaTorun", GetType().Name);
+        public IMvxLanguageBinder Translator => new MvxLanguageBinder(Constants.GeneralNamespace, GetType().Name);
 
         /// <summary>
         /// Expects one comma-separated line with at least 20 fields. Fewer fields returns null, but
@@ -176,12 +176,12 @@ namespace PogodaTorun.Core
             {
                 try
                 {
-                    var addValId = i * 10;
+                    var dayStart = i * 10;
                     var day = new ForecastDayModel();
-                    day.Date = ReplaceRomanMonths(values[addValId]);
-                    day.Weekday = ResolveDay(values[addValId + 1]);
-                    day.Pictogram = ClearString(values[addValId + 2]);
-                    day.TempMinMax = ClearString(values[addValId + 3]);
+                    day.Date = ReplaceRomanMonths(values[dayStart]);
+                    day.Weekday = ResolveDay(values[dayStart + 1]);
+                    day.Pictogram = ClearString(values[dayStart + 2]);
+                    day.TempMinMax = ClearString(values[dayStart + 3]);
                     // A bare "-" minimum gets a second "-" in place of the unit, giving "-- /
                     // max°C".
                     if (day.TempMinMax != "-")
@@ -192,15 +192,15 @@ namespace PogodaTorun.Core
                     {
                         day.TempMinMax += "-";
                     }
-                    day.TempMinMax += " / " + values[addValId + 4] + "°C";
+                    day.TempMinMax += " / " + values[dayStart + 4] + "°C";
                     // ClearString runs again so the appended maximum loses any "(...)", "&nbsp;"
                     // or "*" too.
                     day.TempMinMax = ClearString(day.TempMinMax);
-                    day.Precipitation = ClearString(values[addValId + 5]) + (ClearString(values[addValId + 5]) == "-" ? "" : " mm");
-                    day.Phenomena = ClearString(values[addValId + 6]).ToLower();
-                    day.AirPressure = ClearString(values[addValId + 7]) + " hPa";
-                    day.Wind = ClearString(values[addValId + 8]);
-                    day.Wind += ", " + ClearString(values[addValId + 9].ToLower());
+                    day.Precipitation = ClearString(values[dayStart + 5]) + (ClearString(values[dayStart + 5]) == "-" ? "" : " mm");
+                    day.Phenomena = ClearString(values[dayStart + 6]).ToLower();
+                    day.AirPressure = ClearString(values[dayStart + 7]) + " hPa";
+                    day.Wind = ClearString(values[dayStart + 8]);
+                    day.Wind += ", " + ClearString(values[dayStart + 9].ToLower());
                     day.AirPressureLabel = Translator.GetText("ForecastAirPressure");
                     day.WindLabel = Translator.GetText("ForecastWind");
                     day.PhenomenaLabel = Translator.GetText("ForecastPhenomena");
@@ -410,8 +410,7 @@ namespace PogodaTorun.Core
             index = str.IndexOf("&nbsp;");
             if (index > -1)
             {
-                string temp = "&nbsp;";
-               str = Regex.Replace(str, temp, string.Empty);
+                str = Regex.Replace(str, "&nbsp;", string.Empty);
             }
 
             index = str.IndexOf("*");

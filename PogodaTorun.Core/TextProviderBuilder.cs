@@ -11,7 +11,7 @@ namespace PogodaTorun.Core
     /// </summary>
     public class TextProviderBuilder : MvxTextProviderBuilder
     {
-        public TextProviderBuilder() : base( "PogodaTorun", "BabelResources/Text")
+        public TextProviderBuilder() : base( Constants.GeneralNamespace, Constants.RootFolderForResources)
         {
             SetLanguage();
         }

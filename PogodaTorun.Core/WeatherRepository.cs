@@ -45,13 +45,13 @@ namespace PogodaTorun.Core
 
         public async Task<DayGraphObservationsModel> GetDayGraphData()
         {
-            var currCondUri = new Uri(Host("https://weatherdata.example") + "/~station/vaisala/graphsPogodaTorun-result.php?v=" + DateTime.UtcNow.ToString(), UriKind.Absolute);
+            var uri = new Uri(Host("https://weatherdata.example") + "/~station/vaisala/graphsPogodaTorun-result.php?v=" + DateTime.UtcNow.ToString(), UriKind.Absolute);
             try
             {
                 using var httpClient = new HttpClient();
-                var xmlData = await httpClient.GetStringAsync(currCondUri);
+                var graphData = await httpClient.GetStringAsync(uri);
                 // Graph parsing is awaited, unlike the other parsers.
-                return await stringHelper.ParseGraphsData( xmlData );
+                return await stringHelper.ParseGraphsData( graphData );
             }
             catch(Exception e)
             {
@@ -61,12 +61,12 @@ namespace PogodaTorun.Core
 
         public async Task<ForecastModel> GetForecast()
         {
-            var currCondUri = new Uri(Host("https://weatherdata.example") + "/~station/vaisala/wynik-prognoza-new.php?v=" + DateTime.UtcNow.ToString(), UriKind.Absolute);
+            var uri = new Uri(Host("https://weatherdata.example") + "/~station/vaisala/wynik-prognoza-new.php?v=" + DateTime.UtcNow.ToString(), UriKind.Absolute);
             try
             {
                 using var httpClient = new HttpClient();
-                var currCondHtml = await httpClient.GetStringAsync(currCondUri);
-                return stringHelper.ParseForcastData( currCondHtml );
+                var forecastHtml = await httpClient.GetStringAsync(uri);
+                return stringHelper.ParseForcastData( forecastHtml );
             }
             catch(Exception e)
             {
@@ -76,11 +76,11 @@ namespace PogodaTorun.Core
 
         public async Task<string> GetComment()
         {
-            var currCondUri = new Uri(Host("https://weatherdata.example") + "/~station/vaisala/wynik-komentarz.php?v=" + DateTime.UtcNow.ToString(), UriKind.Absolute);
+            var uri = new Uri(Host("https://weatherdata.example") + "/~station/vaisala/wynik-komentarz.php?v=" + DateTime.UtcNow.ToString(), UriKind.Absolute);
             try
             {
                 using var httpClient = new HttpClient();
-                var comment = await httpClient.GetStringAsync(currCondUri);
+                var comment = await httpClient.GetStringAsync(uri);
                 // Order matters: newline expansion adds five spaces, the next pass shortens runs
                 // of ten spaces, and the last two remove the indent added before those headings.
                 return comment.Replace( "\n", "\n\n     " ).Replace( "          ", "    " ).Replace( "     Aktualizacja", "Aktualizacja" ).Replace( "     Orientacyjna", "Orientacyjna" );
@@ -113,9 +113,9 @@ namespace PogodaTorun.Core
             try
             {
                 using var httpClient = new HttpClient();
-                var comment = await httpClient.GetStringAsync(uri);
+                var mp3Path = await httpClient.GetStringAsync(uri);
                 // The reply is a path; newlines are stripped before it is joined to the host.
-                return Host("https://weatherportal.example") + comment.Replace("\n", string.Empty);
+                return Host("https://weatherportal.example") + mp3Path.Replace("\n", string.Empty);
             }
             catch(Exception e)
             {
