@@ -92,8 +92,7 @@ namespace PogodaTorun.Droid
                 {
                     if (i < TabCount)
                     {
-                        Android.Support.Design.Widget.TabLayout.Tab currentTab = GetTabAt(i);
-                        currentTab.SetText(tabs[i]);
+                        GetTabAt(i).SetText(tabs[i]);
                     }
                     else
                     {
@@ -110,8 +109,7 @@ namespace PogodaTorun.Droid
                 // Removal walks backwards so indices of tabs not yet removed stay valid.
                 for (int i = TabCount - 1; i >= targetTabCount; i--)
                 {
-                    Android.Support.Design.Widget.TabLayout.Tab currentTab = GetTabAt(i);
-                    RemoveTab(currentTab);
+                    RemoveTab(GetTabAt(i));
                 }
             }
         }

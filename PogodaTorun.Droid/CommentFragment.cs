@@ -26,9 +26,7 @@ namespace PogodaTorun.Droid
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             base.OnCreateView(inflater, container, savedInstanceState);
-            View view = this.BindingInflate(Resource.Layout.WarningFrame, null);
-
-            return view;
+            return this.BindingInflate(Resource.Layout.WarningFrame, null);
         }
     }
 }

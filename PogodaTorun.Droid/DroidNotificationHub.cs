@@ -81,8 +81,8 @@ namespace PogodaTorun.Droid
                     var settings = Mvx.IoCProvider.Resolve<ISettings>();
                     // Marks that the user has decided on notifications, only after the API
                     // accepted the change.
-                    settings.AddOrUpdateValue("NotificationsEverDecided", true);
-                    Analytics.TrackEvent("Push_Unregistered");
+                    settings.AddOrUpdateValue(Constants.NotificationsEverDecided, true);
+                    Analytics.TrackEvent(Constants.EventPushUnregistered);
                 }
             }
             catch (ApiException exApi)
@@ -103,7 +103,7 @@ namespace PogodaTorun.Droid
                 var pushRepository = Mvx.IoCProvider.Resolve<IPushNotificationRepository>();
                 bool result = await pushRepository.RegisterDevice(id, devToken, DeviceOperatingSystem.Android, false);
 
-                if (result == true) Analytics.TrackEvent("Push_Registered");
+                if (result == true) Analytics.TrackEvent(Constants.EventPushRegistered);
             }
             catch (ApiException exApi)
             {

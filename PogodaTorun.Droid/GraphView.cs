@@ -148,21 +148,20 @@ namespace PogodaTorun.Droid
                 double oldx = x;
                 double oldy = y;
 
-                // Despite the name this is the reading time truncated to the whole hour, and the
-                // next line goes one day before it.
-                var midnightOfToday = model.Time.AddMinutes(-model.Time.Minute);
-                var midnightOfYesterday = midnightOfToday.AddDays(-1);
+                // The window starts one day before the reading time truncated to the whole hour.
+                var readingHour = model.Time.AddMinutes(-model.Time.Minute);
+                var windowStart = readingHour.AddDays(-1);
                 for (int i = 0; i < model.Values.Count; ++i)
                 {
-                    double periodFromMidnightOfYesterday = (midnightOfYesterday.UnixTimeStampToDateTime(model.Times[i], true) - midnightOfYesterday).TotalSeconds;
+                    double periodFromWindowStart = (windowStart.UnixTimeStampToDateTime(model.Times[i], true) - windowStart).TotalSeconds;
                     // Readings older than the start of the window are skipped, and the line starts
                     // from the first kept point.
-                    if (periodFromMidnightOfYesterday < 0) { oldx = -1; continue; }
+                    if (periodFromWindowStart < 0) { oldx = -1; continue; }
 
                     y = (model.Values[i] - min) / fullRange * (GraphBottomLevel - GraphTopLevel);
                     // The x axis spans 25 hours, so one hour is GraphWidth / 25, matching the hour
                     // labels below.
-                    x = GraphWidth * periodFromMidnightOfYesterday / (25 * 3600);
+                    x = GraphWidth * periodFromWindowStart / (25 * 3600);
                     if (oldx < 0) { oldx = x; oldy = y; }
                     DrawLine(GraphLeft + oldx, GraphLeft + x, GraphBottomLevel - oldy, GraphBottomLevel - y);
                     oldy = y;
@@ -263,10 +262,10 @@ namespace PogodaTorun.Droid
                 {
                     mPaint.Alpha = 255;
 
-                    var ff = (orientationHour % 24 < 10 ? "0" : "") +((orientationHour % 24).ToString());
+                    var hourLabel = (orientationHour % 24 < 10 ? "0" : "") +((orientationHour % 24).ToString());
                     // The -32 and +19 offsets are fixed pixel nudges for label placement and do
                     // not scale with text size.
-                    WriteText(ff, 19 + (float)GraphLeft + i * (float)GraphWidth / 25 - 32, (float)GraphBottomLevel + 29);
+                    WriteText(hourLabel, 19 + (float)GraphLeft + i * (float)GraphWidth / 25 - 32, (float)GraphBottomLevel + 29);
 
                     // The i > 0 check skips a vertical gridline on the y axis itself.
                     if (i > 0 && i % 2 == 0)
@@ -363,8 +362,7 @@ namespace PogodaTorun.Droid
         }
 
         /// <summary>
-        /// Step between value gridlines for a given spread of readings; gap limits of 10 and 50
-        /// come from the arrowhead length constant.
+        /// Step between value gridlines for a given spread of readings.
         /// </summary>
         private double CountScale(double gap)
         {
@@ -376,12 +374,12 @@ namespace PogodaTorun.Droid
                 return 0.4;
             else if (gap < 5)
                 return 1;
-            else if (gap < _arrowheadLength)
+            else if (gap < 10)
                 return 2;
             else if (gap < 20)
                 return 4;
             else if (gap < 50)
-                return _arrowheadLength;
+                return 10;
             else if (gap < 100)
                 return 20;
             else if (gap < 200)

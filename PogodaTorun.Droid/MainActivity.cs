@@ -86,9 +86,9 @@ namespace PogodaTorun.Droid
                 Color.Rgb(153, 153, 153)
             };
 
-            ColorStateList myList = new ColorStateList(states, colors);
+            ColorStateList thumbColors = new ColorStateList(states, colors);
 
-            switchCompat.ThumbTintList = myList;
+            switchCompat.ThumbTintList = thumbColors;
 
             soundButton = FindViewById<Button>(Resource.Id.soundButton);
             soundButton.Click += SoundButtonClick;
@@ -114,7 +114,7 @@ namespace PogodaTorun.Droid
                 if (pagetoopen is not null)
                 {
                     tabToOpen = PageTab.Forecast;
-                    Analytics.TrackEvent("Push_CaughtOutsideAppWhenAppNotInBcknd");
+                    Analytics.TrackEvent(Constants.EventPushCaughtOutsideAppWhenAppNotInBcknd);
                 }
             }
         }
@@ -183,7 +183,7 @@ namespace PogodaTorun.Droid
                     tabToOpen = PageTab.Forecast;
                     ViewModel.ChangeTab((int)PageTab.Forecast);
                     tabToOpen = PageTab.None;
-                    Analytics.TrackEvent("Push_CaughtOutsideAppWhenAppInBcknd");
+                    Analytics.TrackEvent(Constants.EventPushCaughtOutsideAppWhenAppInBcknd);
                 }
             }
         }
@@ -225,7 +225,7 @@ namespace PogodaTorun.Droid
             }
             else
             {
-                Analytics.TrackEvent("SoundOn");
+                Analytics.TrackEvent(Constants.EventSoundOn);
                 try
                 {
                     // Shows the loading icon until Prepared fires; the handlers are attached only

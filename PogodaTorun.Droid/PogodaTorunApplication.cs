@@ -27,7 +27,7 @@ namespace PogodaTorun.Droid
         private void CreateNotificationChannel(string channelId, string channelName)
         {
             // Channels exist only from API 26; earlier versions need no channel.
-            if ((int)Build.VERSION.SdkInt >= 26)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 // High importance lets warnings appear as heads-up notifications; public
                 // visibility shows full content on the lock screen.

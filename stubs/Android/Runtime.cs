@@ -320,6 +320,7 @@ namespace Android.OS
 
     public enum BuildVersionCodes
     {
+        O = 26,
         P = 28
     }
 
