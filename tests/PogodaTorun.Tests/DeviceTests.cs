@@ -7,8 +7,8 @@ using Xunit;
 namespace PogodaTorun.Tests
 {
     /// <summary>
-    /// One test a job, run as a user would: the device program starts the app's Android head against the
-    /// station server replacement and taps through its screen.
+    /// One test for each thing a user does, run as a user would: the device program starts the app's Android
+    /// head against the station server replacement and taps through its screen.
     /// </summary>
     public class DeviceTests
     {
