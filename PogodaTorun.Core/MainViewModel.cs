@@ -200,19 +200,18 @@ namespace PogodaTorun.Core
 
         /// <summary>
         /// Commands are created on first read and then reused, so bindings keep a single instance.
-        /// The numbers passed in are the PageTab indexes.
         /// </summary>
         public ICommand CurrentConditionsCommand =>
-            currentConditionsCommand ?? (currentConditionsCommand = new MvxCommand(() => ChangeTab(0)));
+            currentConditionsCommand ?? (currentConditionsCommand = new MvxCommand(() => ChangeTab((int)PageTab.CurrentConditions)));
 
         public ICommand DayGraphsCommand =>
-            dayGraphsCommand ?? (dayGraphsCommand = new MvxCommand(() => ChangeTab(1)));
+            dayGraphsCommand ?? (dayGraphsCommand = new MvxCommand(() => ChangeTab((int)PageTab.DayGraphs)));
 
         public ICommand ForecastCommand =>
-            forecastCommand ?? (forecastCommand = new MvxCommand(() => ChangeTab(2)));
+            forecastCommand ?? (forecastCommand = new MvxCommand(() => ChangeTab((int)PageTab.Forecast)));
 
         public ICommand CommentCommand =>
-            commentCommand ?? (commentCommand = new MvxCommand(() => ChangeTab(3)));
+            commentCommand ?? (commentCommand = new MvxCommand(() => ChangeTab((int)PageTab.Comment)));
 
         public bool IsFlyoutMenuVisible
         {
