@@ -34,7 +34,7 @@ namespace PogodaTorun.Tests
             Assert.Contains("\"Kierunek wiatru\"\n              TextView \"SW\"\n              TextView \"225°\"", screen);
             station.Server.Dispose();
             Station.Age(Path.Combine(device.Data, "current.json"), 90);
-            screen = device.Run("wait dialog\nprint");
+            screen = device.Run("wait Nie udało się pobrać danych\nprint");
             Assert.Contains("\"-2.5\"", screen);
             Assert.Contains("\"(około 2 godz. temu)\"", screen);
             Assert.Contains("dialog: \"Pogoda w Toruniu\" \"Nie udało się pobrać danych", screen);
