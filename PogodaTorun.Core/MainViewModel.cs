@@ -547,7 +547,7 @@ namespace PogodaTorun.Core
             };
         }
 
-        private void OpenTab(OpenTabMessage obj)
+        private void OpenTab(OpenTabMessage message)
         {
             // A tab requested from outside, for example from a push notification, is stored in
             // settings. It is read once and then deleted, so a later message does not reopen it.
